@@ -1,0 +1,41 @@
+using DRADETRA_FGSTATUS       = DRADETRA._fgstatus;
+
+namespace DRADETRA
+{
+    /// <summary>
+    /// Thin wrapper over a 64-bit driver buffer handle; it owns no native memory.
+    /// </summary>
+    public class StreamBuffer : IStreamBuffer
+    {
+
+        ulong handle;
+
+        public StreamBuffer(ulong h)
+        {
+            handle = h;
+
+        }
+
+        public ulong get_handle()
+        {
+            ulong retval = handle;
+            return retval;
+        }
+
+
+        public virtual void BufferToQueue(KY_ACQ_QUEUE_TYPE dstQueue)
+        {
+            DRADETRA_FGSTATUS error_return_value;
+          
+            // Moves this buffer into the target queue; a failing status from the driver is raised
+            // as RenvaVioException.
+            error_return_value = Module1.KYFG_BufferToQueue(handle, Module1.sa(dstQueue));
+            if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
+            {
+                throw new RenvaVioException(error_return_value);
+            }
+
+        }
+
+    }
+}
