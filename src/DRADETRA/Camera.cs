@@ -40,6 +40,23 @@ namespace DRADETRA
 
         }
 
+        /// <summary>
+        /// Registers the caller's frame callback; userContext is null or a GCHandle.ToIntPtr
+        /// pointer that the caller keeps allocated while callbacks can arrive.
+        /// </summary>
+        public virtual unsafe void CameraCallbackRegister(CameraCallback userFunc, IntPtr userContext)
+        {
+            DRADETRA_FGSTATUS error_return_value;
+            CameraCallback_delegator = userFunc;
+            Internal_CameraCallback_delegator = new InternalCameraCallback(CameraCallback_func);
+
+            error_return_value = Module1.KYFG_CameraCallbackRegister(m_camhandle, Internal_CameraCallback_delegator, userContext);
+            if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
+            {
+                throw new RenvaVioException(error_return_value);
+            }
+        }
+
 
         /// <summary>
         /// Builds the camera from native discovery data; the sbyte pointers are read only while

@@ -132,6 +132,28 @@ namespace DRADETRA
             }
         }
 
+        /// <summary>
+        /// Register device event callback.
+        /// </summary>
+        /// <param name="userFunc">Receives each event as a DEVICE_EVENT_* object.</param>
+        /// <param name="userContext">Null, or a GCHandle.ToIntPtr pointer that the caller keeps
+        /// allocated while events can arrive.</param>
+        public virtual unsafe void DeviceEventCallBackRegister(DeviceEventCallBack userFunc, IntPtr userContext)
+        {
+            _fgstatus t;
+            DeviceEvent_callback_delegator = userFunc;
+            Internal_DeviceEvent_callback_delegator =
+                new InternalDeviceEventCallBack(DeviceEvent_callback_func);
+            t = Module1.KYFG_DeviceEventCallBackRegister(
+                m_fghandle,
+                Internal_DeviceEvent_callback_delegator,
+                userContext);
+            if(t != _fgstatus.KY_ERR_OK)
+            {
+                throw new RenvaVioException(t);
+            }
+        }
+
         #endregion Callbacks
 
         /// <summary>

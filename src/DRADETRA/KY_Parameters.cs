@@ -13,6 +13,14 @@ namespace DRADETRA
         #region constructor and destructor
 
         /// <summary>
+        /// Parameters of the device or camera with handle h.
+        /// </summary>
+        public KY_Parameters(uint h)
+        {
+            m_kyhandle = h;
+        }
+
+        /// <summary>
         /// Releases managed resources.
         /// </summary>
         public void ReleaseManagedResources()

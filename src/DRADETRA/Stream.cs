@@ -49,6 +49,23 @@ namespace DRADETRA
             }
         }
 
+        /// <summary>
+        /// Registers the caller's buffer callback; userContext is null or a GCHandle.ToIntPtr
+        /// pointer that the caller keeps allocated while callbacks can arrive.
+        /// </summary>
+        public virtual unsafe void StreamBufferCallbackRegister(StreamBufferCallback userFunc, IntPtr userContext)
+        {
+            DRADETRA_FGSTATUS error_return_value;
+            Stream_callback_delegator = userFunc;
+            Internal_Stream_callback_delegator = new InternalStreamBufferCallback(Stream_callback_func);
+
+            error_return_value = Module1.KYFG_StreamBufferCallbackRegister(handle, Internal_Stream_callback_delegator, userContext);
+            if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
+            {
+                throw new RenvaVioException(error_return_value);
+            }
+        }
+
         public Stream(uint h)
         {
             handle = h;

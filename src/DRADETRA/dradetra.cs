@@ -19,9 +19,33 @@ namespace DRADETRA {
 		KY_DEVICE_PROTOCOL_CameraLink = 4
 	}
 
+	/// <summary>
+	/// Input holds empty buffers waiting to be filled, Output the filled ones; Unqueued buffers
+	/// are announced but in no queue.
+	/// </summary>
+	public enum KY_ACQ_QUEUE_TYPE {
+		KY_ACQ_QUEUE_TYPE_Input,
+		KY_ACQ_QUEUE_TYPE_Output,
+		KY_ACQ_QUEUE_TYPE_Unqueued
+	}
+
 	#endregion ENUMS
 
 	#region CLASSES
+
+	/// <summary>
+	/// Raised for a failing driver call; Status keeps the driver's status.
+	/// </summary>
+	public class RenvaVioException : Exception {
+		public _fgstatus Status;
+
+		public RenvaVioException(_fgstatus status) : base("RenvaVioException: driver status 0x" + ((int)status).ToString("X")) {
+			this.Status = status;
+		}
+
+		public RenvaVioException(string message) : base(message) {
+		}
+	}
 
 	public class DEVICE_INFO {
 		public System.ValueType Version;
@@ -74,6 +98,44 @@ namespace DRADETRA {
 		}
 	}
 
+	public class CAMERA_INFO {
+		public byte master_link;
+		public byte link_mask;
+		public _cxp_link_speed link_speed;
+		public UInt32 stream_id;
+		public string deviceVersion;
+		public string deviceVendorName;
+		public string deviceManufacturerInfo;
+		public string deviceModelName;
+		public string deviceID;
+		public string deviceUserID;
+		public bool outputCamera;
+		public bool virtualCamera;
+		public string deviceFirmwareVersion;
+
+		/// <summary>
+		/// The strings are copied from the native pointers up to their first zero byte; only a
+		/// byte of exactly 1 counts as true.
+		/// </summary>
+		public unsafe CAMERA_INFO(byte master_link_nat, byte link_mask_nat, _cxp_link_speed link_speed_nat, UInt32 stream_id_nat,
+			SByte* deviceVersion_nat, SByte* deviceVendorName_nat, SByte* deviceManufacturerInfo_nat, SByte* deviceModelName_nat,
+			SByte* deviceID_nat, SByte* deviceUserID_nat, byte outputCamera_nat, byte virtualCamera_nat, SByte* deviceFirmwareVersion_nat) {
+			this.master_link = master_link_nat;
+			this.link_mask = link_mask_nat;
+			this.link_speed = link_speed_nat;
+			this.stream_id = stream_id_nat;
+			this.deviceVersion = new string(deviceVersion_nat);
+			this.deviceVendorName = new string(deviceVendorName_nat);
+			this.deviceManufacturerInfo = new string(deviceManufacturerInfo_nat);
+			this.deviceModelName = new string(deviceModelName_nat);
+			this.deviceID = new string(deviceID_nat);
+			this.deviceUserID = new string(deviceUserID_nat);
+			this.outputCamera = ((outputCamera_nat == 1) ? true : false);
+			this.virtualCamera = ((virtualCamera_nat == 1) ? true : false);
+			this.deviceFirmwareVersion = new string(deviceFirmwareVersion_nat);
+		}
+	}
+
 	/// <summary>
 	/// Each part is stored boxed as UInt16, so unbox with (UInt16)Major.
 	/// </summary>
@@ -110,4 +172,72 @@ namespace DRADETRA {
 		}
 	}
 	#endregion
+
+	#region DEVICE EVENTS
+
+	public class DEVICE_EVENT_CAMERA_START {
+		public UInt32 camHandle;
+
+		public unsafe DEVICE_EVENT_CAMERA_START(_KYDEVICE_EVENT_CAMERA_START* pEvent) {
+			this.camHandle = pEvent->camHandle;
+		}
+	}
+
+	public class DEVICE_EVENT_CAMERA_CONNECTION_LOST {
+		public UInt32 camHandle;
+
+		public unsafe DEVICE_EVENT_CAMERA_CONNECTION_LOST(_KYDEVICE_EVENT_CAMERA_CONNECTION_LOST* pEvent) {
+			this.camHandle = pEvent->camHandle;
+		}
+	}
+
+	public class DEVICE_EVENT_SYSTEM_TEMPERATURE {
+		public Int32 temperatureThresholdId;
+
+		public unsafe DEVICE_EVENT_SYSTEM_TEMPERATURE(_KYDEVICE_EVENT_SYSTEM_TEMPERATURE* pEvent) {
+			this.temperatureThresholdId = pEvent->temperatureThresholdId;
+		}
+	}
+
+	public class DEVICE_EVENT_CXP2_HEARTBEAT {
+		public UInt32 camHandle;
+		public CXP2_HEARTBEAT heartBeat;
+
+		public unsafe DEVICE_EVENT_CXP2_HEARTBEAT(_KYDEVICE_EVENT_CXP2_HEARTBEAT* pEvent) {
+			this.camHandle = pEvent->camHandle;
+			this.heartBeat = new CXP2_HEARTBEAT(pEvent->masterHostConnectionID, pEvent->cameraTime);
+		}
+	}
+
+	public class DEVICE_EVENT_CXP2_EVENT {
+		public UInt32 camHandle;
+		public UInt32 eventId;
+
+		public unsafe DEVICE_EVENT_CXP2_EVENT(_KYDEVICE_EVENT_CXP2_EVENT* pEvent) {
+			this.camHandle = pEvent->camHandle;
+			this.eventId = pEvent->eventId;
+		}
+	}
+
+	public class DEVICE_EVENT_GENCP_EVENT {
+		public UInt32 camHandle;
+		public UInt32 eventId;
+
+		public unsafe DEVICE_EVENT_GENCP_EVENT(_KYDEVICE_EVENT_GENCP_EVENT* pEvent) {
+			this.camHandle = pEvent->camHandle;
+			this.eventId = pEvent->eventId;
+		}
+	}
+
+	public class DEVICE_EVENT_GIGE_EVENTDATA {
+		public UInt32 camHandle;
+		public UInt32 eventId;
+
+		public unsafe DEVICE_EVENT_GIGE_EVENTDATA(_KYDEVICE_EVENT_GIGE_EVENTDATA* pEvent) {
+			this.camHandle = pEvent->camHandle;
+			this.eventId = pEvent->eventId;
+		}
+	}
+
+	#endregion DEVICE EVENTS
 }
