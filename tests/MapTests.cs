@@ -60,6 +60,16 @@ public class MapTests
         Assert.True(view.Remove(new KeyValuePair<string, Type>("a", typeof(string))));
         Assert.Equal(new[] { "c" }, view.Keys);
         Assert.False(view.ContainsKey("a"));
+
+        Assert.Null(view["d"]);
+        Assert.True(view.Contains(new KeyValuePair<string, Type>("d", null)));
+        Assert.False(view.Remove(new KeyValuePair<string, Type>("d", typeof(int))));
+        Assert.True(view.Remove(new KeyValuePair<string, Type>("d", null)));
+        Assert.Null(view["e"]);
+        ICollection<GenericPair<string, Type>> pairs = (cliext.CloneableSortedStringTypeMap)view;
+        Assert.True(pairs.Contains(new GenericPair<string, Type>("e", null)));
+        Assert.True(pairs.Remove(new GenericPair<string, Type>("e", null)));
+        Assert.Equal(new[] { "c" }, view.Keys);
     }
 
     [Fact]

@@ -181,16 +181,13 @@ namespace DRADETRA
 
             error_return_value = Module1.KYFG_SetCameraValueEnum_ByValueName(m_camhandle, pn, p);
 
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(sip2);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(sip1);
+
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);
             }
-
-            // Both strings are freed only when the call succeeds; on failure the throw comes first
-            // and the two copies stay allocated.
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(sip2);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(sip1);
-
         }
 
         public virtual unsafe void ExecuteCommand(System.String paramName)

@@ -116,7 +116,7 @@ namespace cliext
     _Tempval = new Microsoft.VisualC.StlClr.GenericPair<string,Type>(_Kvpair.Key, _Kvpair.Value);
     // Linear scan over every node, because the match compares the value as well as the key.
     for (_Node = front_node(); _Node != head_node(); _Node = _Node.next_node())
-     if (_Tempval.Equals(_Node._Value))
+     if (_Tempval.first.Equals(_Node._Value.first) && Equals(_Tempval.second, _Node._Value.second))
      {
       _Result = true;
       break;
@@ -138,7 +138,7 @@ namespace cliext
     bool _Result = false;
     TreeNode _Node = null;
     for (_Node = front_node(); _Node != head_node(); _Node = _Node.next_node())
-     if (_Kvpair.Key.Equals(_Node._Value.first) && _Kvpair.Value.Equals(_Node._Value.second))
+     if (_Kvpair.Key.Equals(_Node._Value.first) && Equals(_Kvpair.Value, _Node._Value.second))
      {
       erase_node(_Node);
       _Result = true;
@@ -293,7 +293,7 @@ namespace cliext
     bool _Result = false;
     TreeNode _Node = null;
     for (_Node = front_node(); _Node != head_node(); _Node = _Node.next_node())
-     if (_Val.Equals(_Node._Value))
+     if (_Val.first.Equals(_Node._Value.first) && Equals(_Val.second, _Node._Value.second))
      {
       _Result = true;
       break;
@@ -307,7 +307,7 @@ namespace cliext
     bool _Result = false;
     TreeNode _Node = null;
     for (_Node = front_node(); _Node != head_node(); _Node = _Node.next_node())
-     if (_Val.first.Equals(_Node._Value.first) && _Val.second.Equals(_Node._Value.second))
+     if (_Val.first.Equals(_Node._Value.first) && Equals(_Val.second, _Node._Value.second))
      {
       erase_node(_Node);
       _Result = true;
