@@ -5,7 +5,7 @@
  * their streams and announced buffers, and computes every answer from the calls it got. It
  * prints one line per call to stderr.
  *
- * Besides the functions that DRADETRA's Module1 declares, it exports the host's part that the
+ * Besides the functions that DRADETRA's NativeMethods declares, it exports the host's part that the
  * library does not wrap: KYFG_StreamCreate, KYFG_BufferAnnounce, StandIn_RaiseDeviceEvent (the
  * device raises an event) and StandIn_Reset (back to the state after loading, for tests).
  */

@@ -50,7 +50,7 @@ namespace DRADETRA
             CameraCallback_delegator = userFunc;
             Internal_CameraCallback_delegator = new InternalCameraCallback(CameraCallback_func);
 
-            error_return_value = Module1.KYFG_CameraCallbackRegister(m_camhandle, Internal_CameraCallback_delegator, userContext);
+            error_return_value = NativeMethods.KYFG_CameraCallbackRegister(m_camhandle, Internal_CameraCallback_delegator, userContext);
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);
@@ -118,7 +118,7 @@ namespace DRADETRA
 
                 sbyte* sb = (sbyte*)sIP.ToPointer();
 
-            error_return_value = Module1.KYFG_CameraOpen2(m_camhandle, sb);
+            error_return_value = NativeMethods.KYFG_CameraOpen2(m_camhandle, sb);
 
             // The copy is freed before the status check, so a failing open does not leak it.
             System.Runtime.InteropServices.Marshal.FreeHGlobal(sIP);
@@ -132,7 +132,7 @@ namespace DRADETRA
         public virtual void Close()
         {
             DRADETRA_FGSTATUS error_return_value;
-            error_return_value = Module1.KYFG_CameraClose(m_camhandle);
+            error_return_value = NativeMethods.KYFG_CameraClose(m_camhandle);
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);
@@ -147,7 +147,7 @@ namespace DRADETRA
             // InvalidCastException.
             uint stream_handle = ((Stream)streamHandle).get_handle();
             // A negative frame count wraps to a large unsigned value once cast to uint.
-            error_return_value = Module1.KYFG_CameraStart(m_camhandle, stream_handle, (uint)frames);
+            error_return_value = NativeMethods.KYFG_CameraStart(m_camhandle, stream_handle, (uint)frames);
 
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
@@ -158,7 +158,7 @@ namespace DRADETRA
         public virtual void Stop()
         {
             DRADETRA_FGSTATUS error_return_value;
-            error_return_value = Module1.KYFG_CameraStop(m_camhandle);
+            error_return_value = NativeMethods.KYFG_CameraStop(m_camhandle);
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);
@@ -179,7 +179,7 @@ namespace DRADETRA
 
             sbyte* p = (sbyte*)sip1.ToPointer();
 
-            error_return_value = Module1.KYFG_SetCameraValueEnum_ByValueName(m_camhandle, pn, p);
+            error_return_value = NativeMethods.KYFG_SetCameraValueEnum_ByValueName(m_camhandle, pn, p);
 
             System.Runtime.InteropServices.Marshal.FreeHGlobal(sip2);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(sip1);
@@ -198,7 +198,7 @@ namespace DRADETRA
             sbyte* sb = (sbyte*)sIP.ToPointer();
 
 
-            error_return_value = Module1.KYFG_CameraExecuteCommand(m_camhandle, sb);
+            error_return_value = NativeMethods.KYFG_CameraExecuteCommand(m_camhandle, sb);
 
             // Freed before the status check so the buffer is released on both paths.
             System.Runtime.InteropServices.Marshal.FreeHGlobal(sIP);
@@ -215,7 +215,7 @@ namespace DRADETRA
             DRADETRA_FGSTATUS error_return_value;
             uint stream_handle = ((Stream)streamHandle).get_handle();
 
-            error_return_value = Module1.KYFG_StreamLinkFramesContinuously(stream_handle);
+            error_return_value = NativeMethods.KYFG_StreamLinkFramesContinuously(stream_handle);
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);

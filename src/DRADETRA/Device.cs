@@ -144,7 +144,7 @@ namespace DRADETRA
             DeviceEvent_callback_delegator = userFunc;
             Internal_DeviceEvent_callback_delegator =
                 new InternalDeviceEventCallBack(DeviceEvent_callback_func);
-            t = Module1.KYFG_DeviceEventCallBackRegister(
+            t = NativeMethods.KYFG_DeviceEventCallBackRegister(
                 m_fghandle,
                 Internal_DeviceEvent_callback_delegator,
                 userContext);
@@ -165,7 +165,7 @@ namespace DRADETRA
         {
             _fgstatus t;
             _fgstatus t0;
-            t = Module1.KYFG_Close(
+            t = NativeMethods.KYFG_Close(
                 m_fghandle);
             t0 = t;
             // Any status other than KY_ERR_OK is raised as a RenvaVioException carrying that
@@ -192,7 +192,7 @@ namespace DRADETRA
             t2 = Marshal.StringToHGlobalAnsi(
                 paramName);
             t1 = (sbyte*)t2.ToPointer();
-            t = Module1.KYFG_GrabberExecuteCommand(
+            t = NativeMethods.KYFG_GrabberExecuteCommand(
                 m_fghandle,
                 t1);
             // Freed before the status check so that a failing status does not leave the buffer
@@ -226,7 +226,7 @@ namespace DRADETRA
             t2 = (sbyte*)t4.ToPointer();
             // The native call takes the parameter name first and the value second, the reverse of
             // the order in which the buffers were allocated.
-            t = Module1.KYFG_SetGrabberValueEnum_ByValueName(
+            t = NativeMethods.KYFG_SetGrabberValueEnum_ByValueName(
                 m_fghandle,
                 t2,
                 t1);
@@ -262,7 +262,7 @@ namespace DRADETRA
             t2 = data;
             // The address is passed through unchanged as a 64-bit offset in the register space
             // chosen by port.
-            t = Module1.KYFG_WritePortReg(
+            t = NativeMethods.KYFG_WritePortReg(
                 m_fghandle,
                 port,
                 address,

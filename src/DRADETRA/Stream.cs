@@ -59,7 +59,7 @@ namespace DRADETRA
             Stream_callback_delegator = userFunc;
             Internal_Stream_callback_delegator = new InternalStreamBufferCallback(Stream_callback_func);
 
-            error_return_value = Module1.KYFG_StreamBufferCallbackRegister(handle, Internal_Stream_callback_delegator, userContext);
+            error_return_value = NativeMethods.KYFG_StreamBufferCallbackRegister(handle, Internal_Stream_callback_delegator, userContext);
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);
@@ -85,7 +85,7 @@ namespace DRADETRA
             Object oStreamHandle = null;
             // The pointer the driver returns for this buffer index is read as a GCHandle, so the
             // buffer must have been registered with a GCHandle pointer as its user data.
-            ptr = Module1.KYFG_StreamGetPtr(handle, buffIndex);
+            ptr = NativeMethods.KYFG_StreamGetPtr(handle, buffIndex);
             if (ptr == null)
                 throw new RenvaVioException("RenvaVioException: Some error has occured");
 
@@ -101,7 +101,7 @@ namespace DRADETRA
         {
             DRADETRA_FGSTATUS error_return_value;
 
-            error_return_value = Module1.KYFG_StreamDelete(handle);
+            error_return_value = NativeMethods.KYFG_StreamDelete(handle);
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);
@@ -113,7 +113,7 @@ namespace DRADETRA
 
             DRADETRA_FGSTATUS error_return_value;
 
-            error_return_value = Module1.KYFG_BufferRevoke(handle, streamBufferHandle);
+            error_return_value = NativeMethods.KYFG_BufferRevoke(handle, streamBufferHandle);
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);
@@ -127,8 +127,8 @@ namespace DRADETRA
 
             DRADETRA_FGSTATUS error_return_value;
 
-            // Queue types are converted with Module1.sa before reaching the native call.
-            error_return_value = Module1.KYFG_BufferQueueAll(handle, Module1.sa(srcQueue), Module1.sa(dstQueue));
+            // Queue types are converted with NativeMethods.ToNative before reaching the native call.
+            error_return_value = NativeMethods.KYFG_BufferQueueAll(handle, NativeMethods.ToNative(srcQueue), NativeMethods.ToNative(dstQueue));
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);

@@ -29,7 +29,7 @@ namespace DRADETRA
           
             // Moves this buffer into the target queue; a failing status from the driver is raised
             // as RenvaVioException.
-            error_return_value = Module1.KYFG_BufferToQueue(handle, Module1.sa(dstQueue));
+            error_return_value = NativeMethods.KYFG_BufferToQueue(handle, NativeMethods.ToNative(dstQueue));
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
                 throw new RenvaVioException(error_return_value);

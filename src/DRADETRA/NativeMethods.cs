@@ -111,7 +111,7 @@ namespace DRADETRA
     /// <summary>
     /// The native driver's functions.
     /// </summary>
-    internal static unsafe class Module1
+    internal static unsafe class NativeMethods
     {
         const string Driver = "RenvaVio";
 
@@ -140,7 +140,7 @@ namespace DRADETRA
         /// <summary>
         /// Managed queue type to the driver's; both enums list the queues in the same order.
         /// </summary>
-        public static _KY_ACQ_QUEUE_TYPE sa(KY_ACQ_QUEUE_TYPE queue)
+        public static _KY_ACQ_QUEUE_TYPE ToNative(KY_ACQ_QUEUE_TYPE queue)
         {
             return (_KY_ACQ_QUEUE_TYPE)queue;
         }
