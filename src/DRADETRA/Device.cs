@@ -57,56 +57,35 @@ namespace DRADETRA
             void* userContext,
             _KYDEVICE_EVENT* pEvent)
         {
-            _KYDEVICE_EVENT* t;
-            object t0;
-            object t1;
-            t = null;
-            t0 = null;
-            t1 = null;
-            _KYDEVICE_EVENT_CAMERA_CONNECTION_LOST* t2 = null;
-            _KYDEVICE_EVENT_SYSTEM_TEMPERATURE* t3 = null;
-            _KYDEVICE_EVENT_CXP2_HEARTBEAT* t4 = null;
-            _KYDEVICE_EVENT_CXP2_EVENT* t5 = null;
-            _KYDEVICE_EVENT_GENCP_EVENT* t6 = null;
-            _KYDEVICE_EVENT_GIGE_EVENTDATA* t7 = null;
-            t = pEvent;
-            t1 = null;
+            object deviceEvent;
             // Ids 0 to 6 choose the native event layout to cast to, so each case must match the
             // struct the driver sends for that id. Any other id yields a null event object, and
             // the callback is still invoked with it.
             switch(pEvent->id)
             {
                 case 0:
-                    _KYDEVICE_EVENT_CAMERA_START* t8;
-                    t8 = (_KYDEVICE_EVENT_CAMERA_START*)t;
-                    t1 = new DEVICE_EVENT_CAMERA_START(t8);
+                    deviceEvent = new DEVICE_EVENT_CAMERA_START((_KYDEVICE_EVENT_CAMERA_START*)pEvent);
                     break ;
                 case 1:
-                    t2 = (_KYDEVICE_EVENT_CAMERA_CONNECTION_LOST*)t;
-                    t1 = new DEVICE_EVENT_CAMERA_CONNECTION_LOST(t2);
+                    deviceEvent = new DEVICE_EVENT_CAMERA_CONNECTION_LOST((_KYDEVICE_EVENT_CAMERA_CONNECTION_LOST*)pEvent);
                     break ;
                 case 2:
-                    t3 = (_KYDEVICE_EVENT_SYSTEM_TEMPERATURE*)t;
-                    t1 = new DEVICE_EVENT_SYSTEM_TEMPERATURE(t3);
+                    deviceEvent = new DEVICE_EVENT_SYSTEM_TEMPERATURE((_KYDEVICE_EVENT_SYSTEM_TEMPERATURE*)pEvent);
                     break ;
                 case 3:
-                    t4 = (_KYDEVICE_EVENT_CXP2_HEARTBEAT*)t;
-                    t1 = new DEVICE_EVENT_CXP2_HEARTBEAT(t4);
+                    deviceEvent = new DEVICE_EVENT_CXP2_HEARTBEAT((_KYDEVICE_EVENT_CXP2_HEARTBEAT*)pEvent);
                     break ;
                 case 4:
-                    t5 = (_KYDEVICE_EVENT_CXP2_EVENT*)t;
-                    t1 = new DEVICE_EVENT_CXP2_EVENT(t5);
+                    deviceEvent = new DEVICE_EVENT_CXP2_EVENT((_KYDEVICE_EVENT_CXP2_EVENT*)pEvent);
                     break ;
                 case 5:
-                    t6 = (_KYDEVICE_EVENT_GENCP_EVENT*)t;
-                    t1 = new DEVICE_EVENT_GENCP_EVENT(t6);
+                    deviceEvent = new DEVICE_EVENT_GENCP_EVENT((_KYDEVICE_EVENT_GENCP_EVENT*)pEvent);
                     break ;
                 case 6:
-                    t7 = (_KYDEVICE_EVENT_GIGE_EVENTDATA*)t;
-                    t1 = new DEVICE_EVENT_GIGE_EVENTDATA(t7);
+                    deviceEvent = new DEVICE_EVENT_GIGE_EVENTDATA((_KYDEVICE_EVENT_GIGE_EVENTDATA*)pEvent);
                     break ;
                 default:
-                    t1 = null;
+                    deviceEvent = null;
                     break ;
             }
             // A null context is passed on as null. Otherwise the pointer must come from
@@ -115,20 +94,20 @@ namespace DRADETRA
             {
                 DeviceEvent_callback_delegator.Invoke(
                     null,
-                    t1);
+                    deviceEvent);
             }
             else
             {
-                IntPtr aH = new IntPtr(userContext);
-                System.Runtime.InteropServices.GCHandle aG =
+                IntPtr contextPointer = new IntPtr(userContext);
+                System.Runtime.InteropServices.GCHandle contextHandle =
                     System.Runtime.InteropServices.GCHandle.FromIntPtr(
-                        aH);
+                        contextPointer);
                 // The handle is only read here and never freed, so it stays owned by whoever
                 // allocated it.
-                t0 = aG.Target;
+                object context = contextHandle.Target;
                 DeviceEvent_callback_delegator.Invoke(
-                    t0,
-                    t1);
+                    context,
+                    deviceEvent);
             }
         }
 
@@ -140,17 +119,17 @@ namespace DRADETRA
         /// allocated while events can arrive.</param>
         public virtual unsafe void DeviceEventCallBackRegister(DeviceEventCallBack userFunc, IntPtr userContext)
         {
-            _fgstatus t;
+            _fgstatus error_return_value;
             DeviceEvent_callback_delegator = userFunc;
             Internal_DeviceEvent_callback_delegator =
                 new InternalDeviceEventCallBack(DeviceEvent_callback_func);
-            t = NativeMethods.KYFG_DeviceEventCallBackRegister(
+            error_return_value = NativeMethods.KYFG_DeviceEventCallBackRegister(
                 m_fghandle,
                 Internal_DeviceEvent_callback_delegator,
                 userContext);
-            if(t != _fgstatus.KY_ERR_OK)
+            if(error_return_value != _fgstatus.KY_ERR_OK)
             {
-                throw new RenvaVioException(t);
+                throw new RenvaVioException(error_return_value);
             }
         }
 
@@ -163,16 +142,14 @@ namespace DRADETRA
         /// </summary>
         public virtual void Close()
         {
-            _fgstatus t;
-            _fgstatus t0;
-            t = NativeMethods.KYFG_Close(
+            _fgstatus error_return_value;
+            error_return_value = NativeMethods.KYFG_Close(
                 m_fghandle);
-            t0 = t;
             // Any status other than KY_ERR_OK is raised as a RenvaVioException carrying that
             // status.
-            if(t0 != _fgstatus.KY_ERR_OK)
+            if(error_return_value != _fgstatus.KY_ERR_OK)
             {
-                throw new RenvaVioException(t0);
+                throw new RenvaVioException(error_return_value);
             }
         }
 
@@ -183,25 +160,23 @@ namespace DRADETRA
         /// names should be divided with '/' symbol.</param>
         public virtual unsafe void ExecuteCommand(string paramName)
         {
-            _fgstatus t;
-            _fgstatus t0;
-            sbyte* t1;
-            IntPtr t2;
+            _fgstatus error_return_value;
+            sbyte* paramNamePointer;
+            IntPtr paramNameMemory;
             // The name is marshalled as a NUL-terminated ANSI copy in unmanaged memory. Characters
             // outside the system code page are replaced, and a null string yields a null pointer.
-            t2 = Marshal.StringToHGlobalAnsi(
+            paramNameMemory = Marshal.StringToHGlobalAnsi(
                 paramName);
-            t1 = (sbyte*)t2.ToPointer();
-            t = NativeMethods.KYFG_GrabberExecuteCommand(
+            paramNamePointer = (sbyte*)paramNameMemory.ToPointer();
+            error_return_value = NativeMethods.KYFG_GrabberExecuteCommand(
                 m_fghandle,
-                t1);
+                paramNamePointer);
             // Freed before the status check so that a failing status does not leave the buffer
             // allocated.
-            Marshal.FreeHGlobal(t2);
-            t0 = t;
-            if(t0 != _fgstatus.KY_ERR_OK)
+            Marshal.FreeHGlobal(paramNameMemory);
+            if(error_return_value != _fgstatus.KY_ERR_OK)
             {
-                throw new RenvaVioException(t0);
+                throw new RenvaVioException(error_return_value);
             }
         }
 
@@ -212,31 +187,29 @@ namespace DRADETRA
         /// <param name="param">Parameter in string form.</param>
         public virtual unsafe void SetValueEnum_ByValueName(string paramName, string param)
         {
-            _fgstatus t;
-            _fgstatus t0;
-            sbyte* t1;
-            sbyte* t2;
-            IntPtr t3;
-            IntPtr t4;
-            t3 = Marshal.StringToHGlobalAnsi(
+            _fgstatus error_return_value;
+            sbyte* paramPointer;
+            sbyte* paramNamePointer;
+            IntPtr paramMemory;
+            IntPtr paramNameMemory;
+            paramMemory = Marshal.StringToHGlobalAnsi(
                 param);
-            t1 = (sbyte*)t3.ToPointer();
-            t4 = Marshal.StringToHGlobalAnsi(
+            paramPointer = (sbyte*)paramMemory.ToPointer();
+            paramNameMemory = Marshal.StringToHGlobalAnsi(
                 paramName);
-            t2 = (sbyte*)t4.ToPointer();
+            paramNamePointer = (sbyte*)paramNameMemory.ToPointer();
             // The native call takes the parameter name first and the value second, the reverse of
             // the order in which the buffers were allocated.
-            t = NativeMethods.KYFG_SetGrabberValueEnum_ByValueName(
+            error_return_value = NativeMethods.KYFG_SetGrabberValueEnum_ByValueName(
                 m_fghandle,
-                t2,
-                t1);
+                paramNamePointer,
+                paramPointer);
             // Both buffers are freed before the status check, in reverse order of allocation.
-            Marshal.FreeHGlobal(t4);
-            Marshal.FreeHGlobal(t3);
-            t0 = t;
-            if(t0 != _fgstatus.KY_ERR_OK)
+            Marshal.FreeHGlobal(paramNameMemory);
+            Marshal.FreeHGlobal(paramMemory);
+            if(error_return_value != _fgstatus.KY_ERR_OK)
             {
-                throw new RenvaVioException(t0);
+                throw new RenvaVioException(error_return_value);
             }
         }
 
@@ -252,25 +225,17 @@ namespace DRADETRA
         /// </remarks>
         public virtual void WritePortReg(int port, ulong address, uint data)
         {
-            _fgstatus t;
-            _fgstatus t0;
-            ulong t1;
-            uint t2;
-            t1 = 0;
-            t2 = 0;
-            t1 = address;
-            t2 = data;
+            _fgstatus error_return_value;
             // The address is passed through unchanged as a 64-bit offset in the register space
             // chosen by port.
-            t = NativeMethods.KYFG_WritePortReg(
+            error_return_value = NativeMethods.KYFG_WritePortReg(
                 m_fghandle,
                 port,
                 address,
-                t2);
-            t0 = t;
-            if(t0 != _fgstatus.KY_ERR_OK)
+                data);
+            if(error_return_value != _fgstatus.KY_ERR_OK)
             {
-                throw new RenvaVioException(t0);
+                throw new RenvaVioException(error_return_value);
             }
         }
 
@@ -283,10 +248,10 @@ namespace DRADETRA
         /// C# class destructor.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool b)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             // Only the disposing path releases the map; a false argument releases nothing.
-            if(!b)
+            if(!disposing)
             {
                 return;
             }
@@ -296,7 +261,7 @@ namespace DRADETRA
             }
             finally
             {
-                ((System.IDisposable)this.m_EnumParameterMap).Dispose();
+                this.m_EnumParameterMap.Dispose();
             }
         }
 
