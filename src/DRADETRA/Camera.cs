@@ -23,8 +23,7 @@ namespace DRADETRA
         /// </summary>
         unsafe void CameraCallback_func(void* context, uint stream_handle)
         {
-            IStream streamHandle = null;
-            streamHandle = new Stream(stream_handle);
+            IStream streamHandle = new Stream(stream_handle);
             // A null context is passed on as null; otherwise it must be a GCHandle pointer that
             // the caller keeps allocated for as long as callbacks can arrive.
             if (context == null)
@@ -35,7 +34,7 @@ namespace DRADETRA
                     System.Runtime.InteropServices.GCHandle gh = System.Runtime.InteropServices.GCHandle.FromIntPtr(intptr);
                     object userContext = gh.Target;  
                     CameraCallback_delegator(userContext, streamHandle);
-            };
+            }
 
 
         }
@@ -103,8 +102,7 @@ namespace DRADETRA
 
         public virtual CAMERA_INFO CameraInfo()
         {
-            CAMERA_INFO retVal = cam_info;
-            return retVal;
+            return cam_info;
         }
 
 

@@ -31,11 +31,11 @@ namespace DRADETRA
         /// C# class destructor.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool b)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             // A false argument releases nothing; the map is a managed object and is touched only
             // on the disposing path.
-            if (!b)
+            if (!disposing)
             {
                 return;
             }
@@ -46,7 +46,7 @@ namespace DRADETRA
             }
             finally
             {
-                ((System.IDisposable)this.m_EnumParameterMap).Dispose();
+                this.m_EnumParameterMap.Dispose();
             }
         }
 
@@ -79,27 +79,22 @@ namespace DRADETRA
 
             public RenvaVioNetReflection()
             {
-                string t;
-                System.AppDomain aD;
-                System.Reflection.AssemblyName aN;
-                System.Reflection.Emit.AssemblyBuilder aB;
-                t = null;
-                aD = null;
-                aN = null;
-                aB = null;
-                t = "RenvaVioNetReflection";
-                aD = System.AppDomain.CurrentDomain;
-                aN = new System.Reflection.AssemblyName(t);
-                aB = aD.DefineDynamicAssembly(aN,
+                string name;
+                System.AppDomain domain;
+                System.Reflection.AssemblyName assemblyName;
+                System.Reflection.Emit.AssemblyBuilder assemblyBuilder;
+                name = "RenvaVioNetReflection";
+                domain = System.AppDomain.CurrentDomain;
+                assemblyName = new System.Reflection.AssemblyName(name);
+                assemblyBuilder = domain.DefineDynamicAssembly(assemblyName,
                     System.Reflection.Emit.AssemblyBuilderAccess.Run);
-                m_modBuilder = aB.DefineDynamicModule(aN +
+                m_modBuilder = assemblyBuilder.DefineDynamicModule(assemblyName +
                     "_DynaModule");
             }
 
             public System.Reflection.Emit.ModuleBuilder GetModBuilder()
             {
-                System.Reflection.Emit.ModuleBuilder t = m_modBuilder;
-                return t;
+                return m_modBuilder;
             }
         }
         #endregion reflection 

@@ -21,16 +21,15 @@ namespace DRADETRA
         /// A zero buffer handle from the driver reaches the delegate as a null buffer rather than a
         /// wrapper around zero.
         /// </summary>
-        unsafe void Stream_callback_func(ulong streamHandle, void* userContext)
+        unsafe void Stream_callback_func(ulong streamBufferHandle, void* userContext)
         {
             IStreamBuffer newBufferHandle = null;
-            newBufferHandle = null;
 
-            if (streamHandle == 0)
+            if (streamBufferHandle == 0)
                 newBufferHandle = null;
             else
                 
-                newBufferHandle = new StreamBuffer(streamHandle);
+                newBufferHandle = new StreamBuffer(streamBufferHandle);
 
 
             // A non-null user context must be a pointer from GCHandle.ToIntPtr; its target object
@@ -41,11 +40,11 @@ namespace DRADETRA
             {
                 IntPtr intptr = (IntPtr)userContext;
                 System.Runtime.InteropServices.GCHandle gh = System.Runtime.InteropServices.GCHandle.FromIntPtr(intptr);
-                Object oStreamBufferHandle = gh.Target;
+                Object context = gh.Target;
 
 
 
-                Stream_callback_delegator(newBufferHandle, oStreamBufferHandle);
+                Stream_callback_delegator(newBufferHandle, context);
             }
         }
 
@@ -74,15 +73,14 @@ namespace DRADETRA
 
         public uint get_handle()
         {
-            uint retval = handle;
-            return retval;
+            return handle;
         }
 
 
         public virtual unsafe Object GetPtr(uint buffIndex)
         {
             void* ptr;
-            Object oStreamHandle = null;
+            Object buffer = null;
             // The pointer the driver returns for this buffer index is read as a GCHandle, so the
             // buffer must have been registered with a GCHandle pointer as its user data.
             ptr = NativeMethods.KYFG_StreamGetPtr(handle, buffIndex);
@@ -91,9 +89,9 @@ namespace DRADETRA
 
             IntPtr intptr = (IntPtr)ptr;
             System.Runtime.InteropServices.GCHandle gh = System.Runtime.InteropServices.GCHandle.FromIntPtr(intptr);
-            oStreamHandle = gh.Target;
+            buffer = gh.Target;
             
-            return oStreamHandle;
+            return buffer;
         }
 
 

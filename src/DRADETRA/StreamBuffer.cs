@@ -18,8 +18,7 @@ namespace DRADETRA
 
         public ulong get_handle()
         {
-            ulong retval = handle;
-            return retval;
+            return handle;
         }
 
 
