@@ -63,22 +63,22 @@ namespace DRADETRA {
 		/// Fields with ValueType type hold boxed copies of the unmanaged arguments, so readers must
 		/// unbox to the exact type passed, e.g. (Int32)Bus, not (UInt32)Bus.
 		/// </summary>
-		public unsafe DEVICE_INFO(UInt32 nVersion, SByte* device_name_native, Int32 nBus, Int32 nSlot, Int32 nFunction, UInt32 nDevicePID, byte nisVirtual, byte m_Flags, _KY_DEVICE_PROTOCOL m_Protocol, UInt32 DeviceGeneration) {
+		public unsafe DEVICE_INFO(UInt32 nVersion, SByte* device_name_native, Int32 nBus, Int32 nSlot, Int32 nFunction, UInt32 nDevicePID, byte nisVirtual, byte nFlags, _KY_DEVICE_PROTOCOL nProtocol, UInt32 DeviceGeneration) {
 			this.Version = (nVersion);
 			this.Bus = (nBus);
 			this.Slot = (nSlot);
 			this.Function = (nFunction);
 			this.DevicePID = (nDevicePID);
-			this.Flags = (m_Flags); ;
+			this.Flags = (nFlags);
 			this.DeviceGeneration = DeviceGeneration;
 			// Copies the native name up to its first zero byte; the pointer must be valid and
 			// zero-terminated for the call.
 			this.DeviceName = new string(device_name_native);
             // Only a byte of exactly 1 counts as virtual; 2 or 255 give false.
-            this.isVirtual = ((nisVirtual == 1) ? true : false);
+            this.isVirtual = (nisVirtual == 1);
 			// A native protocol with no case here leaves Protocol at its default,
 			// KY_DEVICE_PROTOCOL_Unknown (0).
-			switch (m_Protocol) {
+			switch (nProtocol) {
 				case _KY_DEVICE_PROTOCOL.KY_DEVICE_PROTOCOL_CoaXPress:
 					this.Protocol = (KY_DEVICE_PROTOCOL.KY_DEVICE_PROTOCOL_CoaXPress);
 					break;
@@ -94,7 +94,7 @@ namespace DRADETRA {
 				case _KY_DEVICE_PROTOCOL.KY_DEVICE_PROTOCOL_Unknown:
 					this.Protocol = (KY_DEVICE_PROTOCOL.KY_DEVICE_PROTOCOL_Unknown);
 					break;
-			} ;
+			}
 		}
 	}
 
@@ -130,8 +130,8 @@ namespace DRADETRA {
 			this.deviceModelName = new string(deviceModelName_nat);
 			this.deviceID = new string(deviceID_nat);
 			this.deviceUserID = new string(deviceUserID_nat);
-			this.outputCamera = ((outputCamera_nat == 1) ? true : false);
-			this.virtualCamera = ((virtualCamera_nat == 1) ? true : false);
+			this.outputCamera = (outputCamera_nat == 1);
+			this.virtualCamera = (virtualCamera_nat == 1);
 			this.deviceFirmwareVersion = new string(deviceFirmwareVersion_nat);
 		}
 	}

@@ -3,7 +3,7 @@ namespace cliext {
 	/// Marker classes carry no state; their constructors, including the copy form, do nothing.
 	/// </summary>
 	internal class output_iterator_tag {
-		public output_iterator_tag(output_iterator_tag A_0) {
+		public output_iterator_tag(output_iterator_tag _Right) {
 		}
 
 		public output_iterator_tag(){}
@@ -11,7 +11,7 @@ namespace cliext {
 	}
 	
 	internal class input_iterator_tag {
-		public input_iterator_tag(input_iterator_tag A_0) {
+		public input_iterator_tag(input_iterator_tag _Right) {
 		}
 
 		public input_iterator_tag(){}
@@ -24,7 +24,7 @@ namespace cliext {
 	/// expected.
 	/// </summary>
 	internal class forward_iterator_tag : input_iterator_tag {
-		public forward_iterator_tag(forward_iterator_tag A_0) {
+		public forward_iterator_tag(forward_iterator_tag _Right) {
 		}
 
 		public forward_iterator_tag(){}
@@ -32,14 +32,14 @@ namespace cliext {
 	}
 
 	internal class bidirectional_iterator_tag : forward_iterator_tag {
-		public bidirectional_iterator_tag(bidirectional_iterator_tag A_0) {
+		public bidirectional_iterator_tag(bidirectional_iterator_tag _Right) {
 		}
 
 		public bidirectional_iterator_tag(){}
 	}
 
 	internal class random_access_iterator_tag : bidirectional_iterator_tag {
-		public random_access_iterator_tag(random_access_iterator_tag A_0) {
+		public random_access_iterator_tag(random_access_iterator_tag _Right) {
 		}
 
 		public random_access_iterator_tag(){}
@@ -47,7 +47,7 @@ namespace cliext {
 
 
 	internal class _Int_iterator_tag {
-		public _Int_iterator_tag(_Int_iterator_tag A_0) {
+		public _Int_iterator_tag(_Int_iterator_tag _Right) {
 		}
 
 		public _Int_iterator_tag(){}
