@@ -166,21 +166,21 @@ namespace DRADETRA
         public virtual unsafe void SetValueEnum_ByValueName(System.String paramName, System.String param)
         {
             DRADETRA_FGSTATUS error_return_value;
-            IntPtr sip1;
-            IntPtr sip2;
+            IntPtr paramMemory;
+            IntPtr paramNameMemory;
 
-            sip2 = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(paramName);
+            paramNameMemory = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(paramName);
             
-            sbyte*  pn = (sbyte*)sip2.ToPointer();
+            sbyte*  paramNamePointer = (sbyte*)paramNameMemory.ToPointer();
 
-            sip1 = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(param);
+            paramMemory = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(param);
 
-            sbyte* p = (sbyte*)sip1.ToPointer();
+            sbyte* paramPointer = (sbyte*)paramMemory.ToPointer();
 
-            error_return_value = NativeMethods.KYFG_SetCameraValueEnum_ByValueName(m_camhandle, pn, p);
+            error_return_value = NativeMethods.KYFG_SetCameraValueEnum_ByValueName(m_camhandle, paramNamePointer, paramPointer);
 
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(sip2);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(sip1);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(paramNameMemory);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(paramMemory);
 
             if (error_return_value != DRADETRA_FGSTATUS.KYFG_ERROR_SUCCESS)
             {
